@@ -80,7 +80,7 @@ public class MainWindow : Gtk.Window, IGuiApplication
     private BoardTab boardTab;
     private Label label1;
 
-    public MainWindow() : base(WindowType.Toplevel)
+    public MainWindow() : base(Gtk.WindowType.Toplevel)
 	{
 		// Build must run first: every widget field used below, including boardTab and imageUSB, is
 		// created there.
