@@ -35,6 +35,26 @@ namespace PritaRel.Tests
             return new[] { x_widget }.Concat(l_children.SelectMany(All));
         }
 
+        public static T Field<T>(object x_owner, string x_name)
+        {
+            return (T)x_owner.GetType().GetField(x_name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(x_owner);
+        }
+
+        /// <summary>Answers the next message dialog; the returned function gives the text it showed.</summary>
+        public static Func<string> Answer(ResponseType x_response)
+        {
+            string l_text = null;
+            GLib.Timeout.Add(50, () =>
+            {
+                var l_dialog = Window.ListToplevels().OfType<MessageDialog>().FirstOrDefault(x_dialog => x_dialog.Visible);
+                if (l_dialog == null) return true;
+                l_text = l_dialog.Text;
+                l_dialog.Respond(x_response);
+                return false;
+            });
+            return () => l_text;
+        }
+
         public static void Pump()
         {
             while (Application.EventsPending()) Application.RunIteration();

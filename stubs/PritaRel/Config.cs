@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Xml;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -87,9 +88,46 @@ namespace PritaRel.Config
             }
         }
 
-        // Not implemented until the "Config files" issue.
-        public void Save(string x_filename) => throw new NotImplementedException();
-        public void Load(string x_filename) => throw new NotImplementedException();
+        /// <summary>The values of each array by var name, as XML when the file's extension is .xml, else as JSON.</summary>
+        public void Save(string x_filename)
+        {
+            var l_values = new JObject(GuiRoots.Select(x_array => new JProperty(x_array.Name,
+                new JObject(x_array.Vars.GroupBy(x_var => x_var.Desc.Name).Select(x_group => new JProperty(x_group.Key, new JArray(x_group.Select(x_var => x_var.Value))))))));
+            if (IsXml(x_filename)) JsonConvert.DeserializeXmlNode(l_values.ToString(), "Config", true).Save(x_filename);
+            else File.WriteAllText(x_filename, l_values.ToString());
+        }
+
+        /// <summary>Throws when the file does not fit the description; meant for a fresh tree.</summary>
+        public void Load(string x_filename)
+        {
+            var l_text = File.ReadAllText(x_filename);
+            if (IsXml(x_filename))
+            {
+                var l_xml = new XmlDocument();
+                l_xml.LoadXml(l_text);
+                l_text = JsonConvert.SerializeXmlNode(l_xml, Newtonsoft.Json.Formatting.None, true);
+            }
+            foreach (var i_array in JObject.Parse(l_text).Properties())
+            {
+                var l_array = GuiRoots.FirstOrDefault(x_array => x_array.Name == i_array.Name) ?? throw new FormatException($"Unknown array {i_array.Name}");
+                foreach (var i_var in ((JObject)i_array.Value).Properties())
+                {
+                    var l_vars = l_array.Vars.Where(x_var => x_var.Desc.Name == i_var.Name).ToList();
+                    var l_values = (i_var.Value as JArray ?? new JArray(i_var.Value)).Select(x_value => (int)x_value).ToList();
+                    if (l_vars.Count == 0 || l_vars.Count != l_values.Count) throw new FormatException($"{i_array.Name}.{i_var.Name} does not fit the description");
+                    for (var i = 0; i < l_vars.Count; i++)
+                    {
+                        if (l_values[i] < 0 || l_values[i] > l_vars[i].Desc.Max) throw new FormatException($"{i_array.Name}.{i_var.Name}: {l_values[i]} is out of range");
+                        l_vars[i].Value = l_values[i];
+                    }
+                }
+            }
+        }
+
+        private static bool IsXml(string x_filename)
+        {
+            return Path.GetExtension(x_filename).Equals(".xml", StringComparison.OrdinalIgnoreCase);
+        }
     }
 
     public class DataTreeArray

@@ -63,6 +63,20 @@ namespace PritaRel.GuiTools
             return l_filename == null || Path.HasExtension(l_filename) ? l_filename : l_filename + "." + x_defaultExtension;
         }
 
+        /// <summary>
+        /// Starts in the category's last folder and remembers the folder of the chosen file; a pick
+        /// to write when x_writeExtension is given.
+        /// </summary>
+        public static string PickFileInLastDirectory(ILibSettings x_settings, DirectoryCategory x_category, string x_title, string[] x_filter, string x_writeExtension = null)
+        {
+            var l_lastDir = x_settings.GetLastDirectory(x_category);
+            var l_filename = x_writeExtension == null
+                ? PickFileToRead(x_title, x_filter, null, null, l_lastDir)
+                : PickFileToWrite(x_title, x_filter, x_writeExtension, l_lastDir);
+            if (l_filename != null) x_settings.SetLastDirectory(x_category, Path.GetDirectoryName(l_filename));
+            return l_filename;
+        }
+
         private static string PickFile(FileChooserAction x_action, string x_title, string[] x_filter, string x_filename, Gtk.Window x_parent, string x_lastDir)
         {
             var l_dialog = new FileChooserDialog(x_title, x_parent, x_action, Stock.Cancel, ResponseType.Cancel,

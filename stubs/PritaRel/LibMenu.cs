@@ -2,6 +2,8 @@
 using System;
 using Gtk;
 using PritaRel.Config;
+using PritaRel.Tools;
+using Action = System.Action;
 
 namespace PritaRel.GuiTools
 {
@@ -11,9 +13,11 @@ namespace PritaRel.GuiTools
         public event Action<string> ConfigSaved;
         public bool FileChanged { get; set; }
 
+        private static readonly string[] m_configFilter = { "Config file", "*.json", "*.xml" };
         private readonly IGuiApplication m_guiApp;
         private readonly AccelGroup m_accelGroup;
         private readonly ConfigFileExtension m_extension;
+        private MenuItem m_open;
 
         public LibMenu(IGuiApplication x_guiApp, AccelGroup x_accelGroup, ConfigFileExtension x_extension)
         {
@@ -24,8 +28,72 @@ namespace PritaRel.GuiTools
 
         public MenuItem CreateFileMenu()
         {
-            GuiMenu.AddSubMenu("File", out var l_item);
+            var l_menu = GuiMenu.AddSubMenu("File", out var l_item);
+            m_open = AddItem(l_menu, "Open Config", Gdk.Key.o, () =>
+            {
+                var l_filename = GuiHelpers.PickFileInLastDirectory(m_guiApp.LibSettings, DirectoryCategory.Config, "Open Config", m_configFilter);
+                if (l_filename != null) OpenConfig(l_filename);
+            });
+            AddItem(l_menu, "Save Config", Gdk.Key.s, () =>
+            {
+                if (string.IsNullOrEmpty(m_guiApp.ConfigFilename)) SaveConfigAs();
+                else SaveConfig(m_guiApp.ConfigFilename);
+            });
+            AddItem(l_menu, "Save Config As", 0, SaveConfigAs);
+            AddItem(l_menu, "Quit", Gdk.Key.q, () =>
+            {
+                if (!CheckQuit()) return;
+                m_guiApp.Link?.Dispose();
+                Application.Quit();
+            });
             return l_item;
+        }
+
+        /// <summary>A Ctrl accelerator unless x_key is 0.</summary>
+        private MenuItem AddItem(Menu x_menu, string x_name, Gdk.Key x_key, Action x_action)
+        {
+            var l_item = GuiMenu.AddMenuItem(x_menu, x_name, x_action);
+            if (x_key != 0) l_item.AddAccelerator("activate", m_accelGroup, (uint)x_key, Gdk.ModifierType.ControlMask, AccelFlags.Visible);
+            return l_item;
+        }
+
+        private void SaveConfigAs()
+        {
+            var l_extension = m_extension == ConfigFileExtension.XML ? "xml" : "json";
+            var l_filename = GuiHelpers.PickFileInLastDirectory(m_guiApp.LibSettings, DirectoryCategory.Config, "Save Config As", m_configFilter, l_extension);
+            if (l_filename != null) SaveConfig(l_filename);
+        }
+
+        /// <summary>Loads into a new tree, so the current one stays as it was when the file does not fit.</summary>
+        public void OpenConfig(string x_filename)
+        {
+            var l_tree = new DataTreeRoot(m_guiApp.Link.DataTree.Desc);
+            try
+            {
+                l_tree.Load(x_filename);
+            }
+            catch (Exception x_e)
+            {
+                m_guiApp.Link.UserInput.ShowAlways(x_e, "Cannot open " + x_filename);
+                return;
+            }
+            FileChanged = false;
+            ConfigLoaded?.Invoke(x_filename, l_tree);
+        }
+
+        public void SaveConfig(string x_filename)
+        {
+            try
+            {
+                m_guiApp.Link.DataTree.Save(x_filename);
+            }
+            catch (Exception x_e)
+            {
+                m_guiApp.Link.UserInput.ShowAlways(x_e, "Cannot save " + x_filename);
+                return;
+            }
+            FileChanged = false;
+            ConfigSaved?.Invoke(x_filename);
         }
 
         public MenuItem CreateUtilMenu()
@@ -36,17 +104,29 @@ namespace PritaRel.GuiTools
 
         public MenuItem CreateHelpMenu()
         {
-            GuiMenu.AddSubMenu("Help", out var l_item);
+            var l_menu = GuiMenu.AddSubMenu("Help", out var l_item);
+            GuiMenu.AddMenuItem(l_menu, "About", () =>
+            {
+                var l_about = new AboutDialog
+                {
+                    ProgramName = m_guiApp.Link?.DataTree.Desc.ApplicationTitle,
+                    Version = $"{m_guiApp.AppAssemblyInfo.Version} (library {m_guiApp.LibAssemblyVersion(out _)})",
+                    Logo = m_guiApp.DramedorLogo,
+                };
+                l_about.Run();
+                l_about.Destroy();
+            });
             return l_item;
         }
 
         public void SetGuiEnable(GuiEnable x_en)
         {
+            m_open.Sensitive = x_en == GuiEnable.NotConnected || x_en == GuiEnable.Ready;
         }
 
         public bool CheckQuit()
         {
-            return true;
+            return !FileChanged || m_guiApp.Link.UserInput.AskYesNo("The configuration is modified and not saved. Quit anyway?", "Quit");
         }
     }
 }
