@@ -1,6 +1,8 @@
 // Stand-in for the maker's board library (board link): drives the board through UFE_Protocol and
 // raises the events that the application follows.
 using System;
+using System.Linq;
+using System.Threading;
 using PritaRel.Config;
 using PritaRel.GuiTools;
 using PritaRel.Tools;
@@ -25,6 +27,7 @@ namespace PritaRel.Board
         public event Action<byte, string> OnFx3UpgradeStatus;
 
         private readonly Func<bool> m_autoBoardId;
+        private GuiEnable m_state = GuiEnable.NotConnected;
 
         public BoardLink(DataTreeRoot x_dataTree, BoardLibSettings x_settings, Func<UFE_USB, UFE_Protocol> x_protocol,
             MainThread x_mainThread, UserInput x_userInput, Func<bool> x_autoBoardId)
@@ -36,11 +39,106 @@ namespace PritaRel.Board
             Protocol = x_protocol(new UFE_USB());
         }
 
-        // Not implemented until the "Board link", "DAQ" and "FX3 upgrade" issues.
-        public void BoardConfigure(ConfigureMode x_mode, DataTreeArray[] x_arrays = null, bool x_readBack = false, bool x_arraysOnly = false) => throw new NotImplementedException();
-        public void UpdateUserParameters(DataTreeVar x_var) => throw new NotImplementedException();
-        public string GetFirmwareVersion(out string x_mezzanine) => throw new NotImplementedException();
-        public void SetDirectParameters() => throw new NotImplementedException();
+        private void SetState(GuiEnable x_state)
+        {
+            m_state = x_state;
+            OnGuiEnabled?.Invoke(x_state);
+        }
+
+        /// <summary>Errors go to the protocol's exception handle.</summary>
+        private void Guard(Action x_work)
+        {
+            try
+            {
+                x_work();
+            }
+            catch (Exception x_e)
+            {
+                Protocol.ExceptionHandle?.Invoke(x_e.Message);
+            }
+        }
+
+        /// <summary>Runs on a worker thread, in the Doing state, then back to the state before.</summary>
+        private void RunAsync(Action x_work)
+        {
+            var l_before = m_state;
+            SetState(GuiEnable.Doing);
+            new Thread(() =>
+            {
+                Guard(x_work);
+                SetState(l_before);
+            }) { IsBackground = true }.Start();
+        }
+
+        /// <summary>Each value MSB first in its Bits, one after the other.</summary>
+        private static byte[] Pack(DataTreeArray x_array)
+        {
+            var l_bits = x_array.Vars.SelectMany(x_var => Enumerable.Range(1, x_var.Desc.Bits).Select(i => (x_var.Value >> (x_var.Desc.Bits - i) & 1) == 1)).ToList();
+            var l_bytes = new byte[(l_bits.Count + 7) / 8];
+            for (var i = 0; i < l_bits.Count; i++)
+            {
+                if (l_bits[i]) l_bytes[i / 8] |= (byte)(0x80 >> i % 8);
+            }
+            return l_bytes;
+        }
+
+        private byte IndexOf(DataTreeArray x_array) => (byte)DataTree.GuiRoots.IndexOf(x_array);
+
+        /// <summary>The board's firmware version; sets the board's id first when the auto-board-id function says so.</summary>
+        public string Connect()
+        {
+            try
+            {
+                if (m_autoBoardId()) Protocol.SetBoardId(Protocol.Board);
+                var l_firmware = Protocol.GetVersion(out _);
+                SetState(GuiEnable.Ready);
+                return l_firmware;
+            }
+            catch
+            {
+                SetState(GuiEnable.NotConnected);
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// Sends the given arrays, else every one but the Direct ones; x_readBack compares what the
+        /// board holds afterwards, and the direct parameters follow unless x_arraysOnly.
+        /// </summary>
+        public void BoardConfigure(ConfigureMode x_mode, DataTreeArray[] x_arrays = null, bool x_readBack = false, bool x_arraysOnly = false)
+        {
+            var l_arrays = x_arrays ?? DataTree.GuiRoots.Where(x_array => !x_array.Desc.Direct).ToArray();
+            RunAsync(() =>
+            {
+                foreach (var i_array in l_arrays)
+                {
+                    var l_data = Pack(i_array);
+                    Protocol.WriteArray(IndexOf(i_array), l_data);
+                    if (x_readBack && !Protocol.ReadArray(IndexOf(i_array)).SequenceEqual(l_data))
+                        throw new InvalidOperationException($"{i_array.Name}: the board holds other values than were sent");
+                }
+                if (!x_arraysOnly) SetDirectParameters();
+            });
+        }
+
+        public void UpdateUserParameters(DataTreeVar x_var)
+        {
+            Guard(() => Protocol.WriteUser(IndexOf(x_var.Array), (ushort)x_var.Array.Vars.IndexOf(x_var), (ushort)x_var.Value));
+        }
+
+        /// <summary>Null when the board can't be read.</summary>
+        public string GetFirmwareVersion(out string x_mezzanine)
+        {
+            string l_firmware = null, l_mezzanine = null;
+            Guard(() => l_firmware = "Firmware " + Protocol.GetVersion(out l_mezzanine));
+            x_mezzanine = string.IsNullOrEmpty(l_mezzanine) ? l_mezzanine : ", mezzanine " + l_mezzanine;
+            return l_firmware;
+        }
+
+        public void SetDirectParameters()
+        {
+            foreach (var i_array in DataTree.GuiRoots.Where(x_array => x_array.Desc.Direct)) Protocol.WriteDirect(IndexOf(i_array), Pack(i_array));
+        }
 
         public void Dispose()
         {

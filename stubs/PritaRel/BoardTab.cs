@@ -52,6 +52,7 @@ namespace PritaRel.GuiTools
             l_board.PackStart(m_autoBoardId, false, false, 0);
             l_board.PackStart(m_connect, false, false, 0);
             l_board.PackStart(m_status, false, false, 0);
+            m_connect.Clicked += (x_sender, x_args) => Connect();
             PackStart(l_board, false, false, 0);
 
             var l_daq = new HBox(false, 6);
@@ -66,19 +67,64 @@ namespace PritaRel.GuiTools
             m_link = x_link;
             m_settings = x_settings;
             DaqFilename = x_daqFilename;
+            Connect();
+        }
+
+        /// <summary>Shows the board's id and firmware, or why it could not connect.</summary>
+        private void Connect()
+        {
+            try
+            {
+                var l_firmware = m_link.Connect();
+                var l_expected = m_link.DataTree.Desc.FirmwareVersion;
+                m_status.Text = $"Board {m_link.Protocol.Board} connected, firmware {l_firmware}";
+                OnMismatchFwVersionDetected?.Invoke(l_firmware == l_expected ? "" : $"Board firmware {l_firmware} differs from {l_expected}");
+            }
+            catch (Exception x_e)
+            {
+                m_status.Text = "Not connected: " + x_e.Message;
+            }
         }
 
         public void SetGuiEnable(GuiEnable x_en)
         {
+            m_connect.Sensitive = x_en == GuiEnable.NotConnected || x_en == GuiEnable.Ready;
         }
     }
 
     public class DebugTab : VBox
     {
         private BoardLink m_link;
+        private readonly SpinButton m_address = new SpinButton(0, ushort.MaxValue, 1);
+        private readonly SpinButton m_value = new SpinButton(0, uint.MaxValue, 1);
+        private readonly Label m_result = new Label();
 
         public DebugTab() : base(false, 6)
         {
+            BorderWidth = 6;
+            var l_read = new Button("Read");
+            l_read.Clicked += (x_sender, x_args) => Access(false);
+            var l_write = new Button("Write");
+            l_write.Clicked += (x_sender, x_args) => Access(true);
+            var l_row = new HBox(false, 6);
+            foreach (var i_widget in new Widget[] { new Label("Register address"), m_address, new Label("Value"), m_value, l_read, l_write, m_result })
+                l_row.PackStart(i_widget, false, false, 0);
+            PackStart(l_row, false, false, 0);
+        }
+
+        private void Access(bool x_write)
+        {
+            var l_address = (ushort)m_address.ValueAsInt;
+            try
+            {
+                if (x_write) m_link.Protocol.WriteRegister(l_address, (uint)m_value.Value);
+                else m_value.Value = m_link.Protocol.ReadRegister(l_address);
+                m_result.Text = $"{(x_write ? "Wrote" : "Read")} {(uint)m_value.Value} at {l_address}";
+            }
+            catch (Exception x_e)
+            {
+                m_result.Text = x_e.Message;
+            }
         }
 
         public void Initialize(BoardLink x_link)

@@ -1,7 +1,61 @@
-// Plain stand-in for the board and its USB link, which are a device.
+// Plain stand-in for the board and its USB link, which are a device. It answers a request
+// [board, command, payload...] with [status, payload...], or not at all when the board id is not
+// its own, and prints one line a command. UFE_BOARD_FIRMWARE, UFE_BOARD_MEZZANINE and UFE_BOARD_ID
+// set what it reports.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+
 namespace UFE_PritaRel.USB
 {
     public class UFE_USB
     {
+        public enum Command : byte { SetBoardId = 1, GetVersion, WriteArray, ReadArray, WriteUser, WriteDirect, ReadRegister, WriteRegister }
+
+        private byte m_id = byte.Parse(Environment.GetEnvironmentVariable("UFE_BOARD_ID") ?? "0");
+        private readonly string m_firmware = Environment.GetEnvironmentVariable("UFE_BOARD_FIRMWARE") ?? "1.0";
+        private readonly string m_mezzanine = Environment.GetEnvironmentVariable("UFE_BOARD_MEZZANINE") ?? "";
+        private readonly Dictionary<int, byte[]> m_arrays = new Dictionary<int, byte[]>();
+        private readonly Dictionary<int, byte[]> m_userParameters = new Dictionary<int, byte[]>();
+        private readonly Dictionary<ushort, uint> m_registers = new Dictionary<ushort, uint>();
+
+        public byte[] Transfer(byte[] x_request)
+        {
+            var l_command = (Command)x_request[1];
+            var l_payload = x_request.Skip(2).ToArray();
+            Console.WriteLine($"UFE_USB: board {x_request[0]} {l_command} {l_payload.Length} bytes");
+            if (x_request[0] != m_id && l_command != Command.SetBoardId) return null;
+            var l_answer = new List<byte> { 0 };
+            switch (l_command)
+            {
+                case Command.SetBoardId:
+                    m_id = l_payload[0];
+                    break;
+                case Command.GetVersion:
+                    l_answer.AddRange(Encoding.UTF8.GetBytes(m_firmware + "\n" + m_mezzanine));
+                    break;
+                case Command.WriteArray:
+                case Command.WriteDirect:
+                    m_arrays[l_payload[0]] = l_payload.Skip(1).ToArray();
+                    break;
+                case Command.ReadArray:
+                    l_answer.AddRange(m_arrays.TryGetValue(l_payload[0], out var l_array) ? l_array : new byte[0]);
+                    break;
+                case Command.WriteUser:
+                    m_userParameters[BitConverter.ToInt32(l_payload, 0)] = l_payload.Skip(4).ToArray();
+                    break;
+                case Command.ReadRegister:
+                    l_answer.AddRange(BitConverter.GetBytes(m_registers.TryGetValue(BitConverter.ToUInt16(l_payload, 0), out var l_value) ? l_value : 0));
+                    break;
+                case Command.WriteRegister:
+                    m_registers[BitConverter.ToUInt16(l_payload, 0)] = BitConverter.ToUInt32(l_payload, 2);
+                    break;
+                default:
+                    l_answer[0] = 1;
+                    break;
+            }
+            return l_answer.ToArray();
+        }
     }
 }
