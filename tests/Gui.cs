@@ -40,15 +40,19 @@ namespace PritaRel.Tests
             return (T)x_owner.GetType().GetField(x_name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(x_owner);
         }
 
-        /// <summary>Answers the next message dialog; the returned function gives the text it showed.</summary>
-        public static Func<string> Answer(ResponseType x_response)
+        /// <summary>
+        /// Answers the next dialog after x_fill has seen it; the returned function gives the text
+        /// that a message dialog showed.
+        /// </summary>
+        public static Func<string> Answer(ResponseType x_response, Action<Dialog> x_fill = null)
         {
             string l_text = null;
             GLib.Timeout.Add(50, () =>
             {
-                var l_dialog = Window.ListToplevels().OfType<MessageDialog>().FirstOrDefault(x_dialog => x_dialog.Visible);
+                var l_dialog = Window.ListToplevels().OfType<Dialog>().FirstOrDefault(x_dialog => x_dialog.Visible);
                 if (l_dialog == null) return true;
-                l_text = l_dialog.Text;
+                x_fill?.Invoke(l_dialog);
+                l_text = (l_dialog as MessageDialog)?.Text;
                 l_dialog.Respond(x_response);
                 return false;
             });

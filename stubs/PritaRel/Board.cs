@@ -1,6 +1,7 @@
 // Stand-in for the maker's board library (board link): drives the board through UFE_Protocol and
 // raises the events that the application follows.
 using System;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using PritaRel.Config;
@@ -28,6 +29,7 @@ namespace PritaRel.Board
 
         private readonly Func<bool> m_autoBoardId;
         private GuiEnable m_state = GuiEnable.NotConnected;
+        private volatile bool m_stopDaq;
 
         public BoardLink(DataTreeRoot x_dataTree, BoardLibSettings x_settings, Func<UFE_USB, UFE_Protocol> x_protocol,
             MainThread x_mainThread, UserInput x_userInput, Func<bool> x_autoBoardId)
@@ -58,11 +60,11 @@ namespace PritaRel.Board
             }
         }
 
-        /// <summary>Runs on a worker thread, in the Doing state, then back to the state before.</summary>
-        private void RunAsync(Action x_work)
+        /// <summary>Runs on a worker thread, in the given state, then back to the state before.</summary>
+        private void RunAsync(Action x_work, GuiEnable x_state = GuiEnable.Doing)
         {
             var l_before = m_state;
-            SetState(GuiEnable.Doing);
+            SetState(x_state);
             new Thread(() =>
             {
                 Guard(x_work);
@@ -140,8 +142,42 @@ namespace PritaRel.Board
             foreach (var i_array in DataTree.GuiRoots.Where(x_array => x_array.Desc.Direct)) Protocol.WriteDirect(IndexOf(i_array), Pack(i_array));
         }
 
+        /// <summary>The board's events are appended to the file on a worker thread until StopDaq.</summary>
+        public void StartDaq(string x_filename)
+        {
+            OnDaqBeforeStart?.Invoke();
+            Protocol.StartDaq();
+            m_stopDaq = false;
+            RunAsync(() =>
+            {
+                try
+                {
+                    using (var l_file = File.Open(x_filename, FileMode.Append))
+                    {
+                        for (var l_last = false; !l_last; Thread.Sleep(50))
+                        {
+                            l_last = m_stopDaq;
+                            if (l_last) Protocol.StopDaq();
+                            var l_events = Protocol.ReadEvents();
+                            l_file.Write(l_events, 0, l_events.Length);
+                        }
+                    }
+                }
+                finally
+                {
+                    OnDaqEnded?.Invoke();
+                }
+            }, GuiEnable.Measuring);
+        }
+
+        public void StopDaq()
+        {
+            m_stopDaq = true;
+        }
+
         public void Dispose()
         {
+            StopDaq();
         }
     }
 }

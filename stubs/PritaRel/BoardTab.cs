@@ -34,6 +34,9 @@ namespace PritaRel.GuiTools
         private readonly CheckButton m_autoBoardId = new CheckButton("Auto Board ID");
         private readonly Button m_connect = new Button("Connect");
         private readonly Label m_status = new Label("Not connected");
+        private readonly Button m_start = new Button("Start DAQ") { Sensitive = false };
+        private readonly Button m_stop = new Button("Stop DAQ") { Sensitive = false };
+        private bool m_blinkOn;
         private readonly Entry m_daqFilename = new Entry { WidthChars = 50 };
         private BoardLink m_link;
         private ILibSettings m_settings;
@@ -58,6 +61,19 @@ namespace PritaRel.GuiTools
             var l_daq = new HBox(false, 6);
             l_daq.PackStart(new Label("DAQ file"), false, false, 0);
             l_daq.PackStart(m_daqFilename, false, false, 0);
+            var l_pick = new Button("...");
+            l_pick.Clicked += (x_sender, x_args) =>
+            {
+                var l_filename = GuiHelpers.PickFileInLastDirectory(m_settings, DirectoryCategory.DaqWriteFile, "DAQ File", new[] { "DAQ file", "*.daq" }, "daq");
+                if (l_filename != null) DaqFilename = l_filename;
+            };
+            m_start.Clicked += (x_sender, x_args) =>
+            {
+                if (DaqFilename == "") m_link.UserInput.Show("Choose a DAQ file first.", "Start DAQ");
+                else m_link.StartDaq(DaqFilename);
+            };
+            m_stop.Clicked += (x_sender, x_args) => m_link.StopDaq();
+            foreach (var i_button in new[] { l_pick, m_start, m_stop }) l_daq.PackStart(i_button, false, false, 0);
             PackStart(l_daq, false, false, 0);
             PackStart(VboxApplication, false, false, 0);
         }
@@ -89,6 +105,17 @@ namespace PritaRel.GuiTools
         public void SetGuiEnable(GuiEnable x_en)
         {
             m_connect.Sensitive = x_en == GuiEnable.NotConnected || x_en == GuiEnable.Ready;
+            m_start.Sensitive = x_en == GuiEnable.Ready;
+            m_stop.Sensitive = x_en == GuiEnable.Measuring;
+            if (x_en == GuiEnable.Measuring) GLib.Timeout.Add(500, Blink);
+        }
+
+        /// <summary>Toggles while measuring, then ends off.</summary>
+        private bool Blink()
+        {
+            m_blinkOn = m_stop.Sensitive && !m_blinkOn;
+            OnDaqBlink?.Invoke(m_blinkOn);
+            return m_stop.Sensitive;
         }
     }
 

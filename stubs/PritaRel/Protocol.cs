@@ -46,6 +46,9 @@ namespace UFE_PritaRel.Protocol
         public void WriteUser(byte x_array, ushort x_index, ushort x_value) => Send(Command.WriteUser, x_array, 0, (byte)x_index, (byte)(x_index >> 8), (byte)x_value, (byte)(x_value >> 8));
         public uint ReadRegister(ushort x_address) => BitConverter.ToUInt32(Send(Command.ReadRegister, BitConverter.GetBytes(x_address)), 0);
         public void WriteRegister(ushort x_address, uint x_value) => Send(Command.WriteRegister, BitConverter.GetBytes(x_address).Concat(BitConverter.GetBytes(x_value)).ToArray());
+        public void StartDaq() => Send(Command.StartDaq);
+        public void StopDaq() => Send(Command.StopDaq);
+        public byte[] ReadEvents() => Send(Command.ReadEvents);
 
         /// <summary>The firmware version; the mezzanine is empty when there is none.</summary>
         public string GetVersion(out string x_mezzanine)

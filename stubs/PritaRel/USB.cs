@@ -11,7 +11,7 @@ namespace UFE_PritaRel.USB
 {
     public class UFE_USB
     {
-        public enum Command : byte { SetBoardId = 1, GetVersion, WriteArray, ReadArray, WriteUser, WriteDirect, ReadRegister, WriteRegister }
+        public enum Command : byte { SetBoardId = 1, GetVersion, WriteArray, ReadArray, WriteUser, WriteDirect, ReadRegister, WriteRegister, StartDaq, StopDaq, ReadEvents }
 
         private byte m_id = byte.Parse(Environment.GetEnvironmentVariable("UFE_BOARD_ID") ?? "0");
         private readonly string m_firmware = Environment.GetEnvironmentVariable("UFE_BOARD_FIRMWARE") ?? "1.0";
@@ -19,6 +19,18 @@ namespace UFE_PritaRel.USB
         private readonly Dictionary<int, byte[]> m_arrays = new Dictionary<int, byte[]>();
         private readonly Dictionary<int, byte[]> m_userParameters = new Dictionary<int, byte[]>();
         private readonly Dictionary<ushort, uint> m_registers = new Dictionary<ushort, uint>();
+        private readonly Queue<byte[]> m_fifo = new Queue<byte[]>();
+        private readonly Random m_random = new Random();
+        private uint m_eventCounter;
+        private bool m_running;
+        private DateTime m_lastEvent;
+
+        /// <summary>While running, an event (counter, then 64 amplitudes) goes into the FIFO every 10 ms.</summary>
+        private void FillFifo()
+        {
+            for (; m_running && m_lastEvent.AddMilliseconds(10) < DateTime.Now; m_lastEvent = m_lastEvent.AddMilliseconds(10))
+                m_fifo.Enqueue(BitConverter.GetBytes(m_eventCounter++).Concat(Enumerable.Range(0, 64).SelectMany(x_channel => BitConverter.GetBytes((ushort)m_random.Next(4096)))).ToArray());
+        }
 
         public byte[] Transfer(byte[] x_request)
         {
@@ -35,9 +47,22 @@ namespace UFE_PritaRel.USB
                 case Command.GetVersion:
                     l_answer.AddRange(Encoding.UTF8.GetBytes(m_firmware + "\n" + m_mezzanine));
                     break;
-                case Command.WriteArray:
                 case Command.WriteDirect:
+                    m_fifo.Clear();
+                    m_eventCounter = 0;
+                    goto case Command.WriteArray;
+                case Command.WriteArray:
                     m_arrays[l_payload[0]] = l_payload.Skip(1).ToArray();
+                    break;
+                case Command.StartDaq:
+                case Command.StopDaq:
+                    FillFifo();
+                    m_running = l_command == Command.StartDaq;
+                    m_lastEvent = DateTime.Now;
+                    break;
+                case Command.ReadEvents:
+                    FillFifo();
+                    while (m_fifo.Count > 0) l_answer.AddRange(m_fifo.Dequeue());
                     break;
                 case Command.ReadArray:
                     l_answer.AddRange(m_arrays.TryGetValue(l_payload[0], out var l_array) ? l_array : new byte[0]);
