@@ -113,10 +113,6 @@ public class MainWindow : Gtk.Window, IGuiApplication
             l_userInput.ShowAlways(args.ExceptionObject as Exception, "An exception occurred");
         };
 
-        // m_appBoardTab is still null at this point; it is only assigned later in
-        // ShowDefaultDataTree, so AppScripting receives null here.
-        m_appScripting = new AppScripting(m_appBoardTab);
-
         // Each startup step runs through this wrapper: a failure hides the notebook, shows the
         // error and lets the constructor continue, so later steps can meet null fields such as
         // m_appSettings or l_descTree.
@@ -319,6 +315,7 @@ public class MainWindow : Gtk.Window, IGuiApplication
             m_resetSigStartReadout = m_appSettings.AppSettings.Readout.ResetSigStartReadout,
         };
         m_appBoardTab = new AppBoardTab(boardTab.VboxApplication, l_package);
+        m_appScripting = new AppScripting(m_appBoardTab);
 
         // DAQ options are applied from m_appBoardTab just before each acquisition starts, so it
         // must exist before any DAQ can run.
