@@ -166,7 +166,7 @@ namespace PritaRel.GuiTools
 	public static class GuiGenerator
 	{
 		[Flags]
-		public enum GenerationOptions { None = 0, NoTitle = 1, AbsoluteChannel = 2 }
+		public enum GenerationOptions { NoTitle = 1, AbsoluteChannel = 2 }
 
 		/// <summary>
 		/// A column of spin buttons per variable, a row per channel. x_send gets the array for Send
