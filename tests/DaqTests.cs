@@ -46,8 +46,10 @@ namespace PritaRel.Tests
 			l_window.Destroy();
 		}
 
-		[Fact]
-		public void DaqFileIsProcessedWithTheChosenChannels()
+		[Theory]
+		[InlineData("1 3 5 7")]
+		[InlineData("2")]
+		public void DaqFileIsProcessedWithTheChosenChannels(string x_chosen)
 		{
 			var l_window = Gui.Start();
 			File.WriteAllText("x.daq", "");
@@ -55,7 +57,7 @@ namespace PritaRel.Tests
 			uint[] l_channels = null;
 			Gui.Answer(ResponseType.Ok, x_dialog =>
 			{
-				foreach (var i_box in Gui.All(x_dialog).OfType<CheckButton>().Where(x_box => "1 3 5 7".Split().Contains(x_box.Label))) i_box.Active = true;
+				foreach (var i_box in Gui.All(x_dialog).OfType<CheckButton>().Where(x_box => x_chosen.Split().Contains(x_box.Label))) i_box.Active = true;
 			});
 			new AppMenu(l_window, new AppSettings.Application()).ProcessDaqFileWithChannelSelection((x_file, x_selection) =>
 			{
@@ -63,7 +65,7 @@ namespace PritaRel.Tests
 				l_channels = x_selection.Channels;
 			}, "x.daq", true);
 			Assert.Equal("x.daq", l_file);
-			Assert.Equal(new uint[] { 1, 3, 5, 7 }, l_channels);
+			Assert.Equal(x_chosen.Split().Select(uint.Parse), l_channels);
 			l_window.Destroy();
 		}
 	}

@@ -119,10 +119,9 @@ namespace PritaRel.App
 
                 if (selection != null)
                 {
-                    // Copies the first four selected channels; this throws if the selection holds
-                    // fewer than four.
+                    // Copies up to the first four selected channels.
                     uint[] l_channels = new uint[4];
-                    for (uint l_index = 0; l_index < l_channels.Length; l_index++)
+                    for (uint l_index = 0; l_index < l_channels.Length && l_index < selection.Channels.Length; l_index++)
                         l_channels[l_index] = selection.Channels[l_index];
 
                     x_action(x_file, selection);

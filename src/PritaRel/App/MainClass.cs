@@ -56,9 +56,9 @@ namespace PritaRel.App
                     exception = exception.InnerException;
                 } while (exception != null);
 
-                // The file is named after the current local time, with spaces turned into
-                // underscores.
-                File.WriteAllText("Crash_" + DateTime.Now.ToString().Replace(' ', '_') + ".log", exceptionLog.ToString());
+                // The file is named after the current local time, in a fixed form without path
+                // separators or colons, with spaces turned into underscores.
+                File.WriteAllText("Crash_" + DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss").Replace(' ', '_') + ".log", exceptionLog.ToString());
             }
         }
     }
