@@ -100,7 +100,7 @@ namespace PritaRel.App
                 m_guiApp.Link.MainThread.RunOnMainThread(() =>
                 {
                     // The dialog offers 64 channels.
-                    using (var select = new ChannelSelectDialog((uint)64, null))
+                    using (var select = new ChannelSelectDialog(64, null))
                     {
                         try
                         {
