@@ -35,13 +35,8 @@ public class MainWindow : Gtk.Window, IGuiApplication
 	public Pixbuf DramedorLogo => imageDramedor.Pixbuf;
 	public Action<bool> AppMonitoring { get; }
 	public Utils.AppAssemblyInfoId AppAssemblyInfo => Utils.GetAppAssemblyInfo(Assembly.GetExecutingAssembly().Location);
-    /// <summary>
-    /// The out value is zeroed first so callers still get a defined number if the library call
-    /// throws before assigning it.
-    /// </summary>
     public string LibAssemblyVersion(out int x_latestSvnReleased)
     {
-        x_latestSvnReleased = 0;
         return Utils.GetLibAssemblyVersion(out x_latestSvnReleased);
     }
     public string ConfigFilename { get; set; } = string.Empty;
