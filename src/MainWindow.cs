@@ -279,7 +279,7 @@ public class MainWindow : Gtk.Window, IGuiApplication
         {
             // A null callback argument reconfigures the whole board; otherwise only the given
             // array is sent.
-            var l_w = GuiGenerator.GenerateForConfig(i_dataTreeArray,
+            var l_tab = GuiGenerator.GenerateForConfig(i_dataTreeArray,
                 x_dataTreeArray =>
                 {
                     if (x_dataTreeArray == null) Link.BoardConfigure(ConfigureMode.AsyncAll);
@@ -292,24 +292,24 @@ public class MainWindow : Gtk.Window, IGuiApplication
                 x_usr => Link.UpdateUserParameters(x_usr),
                 l_options);
             // The generator may return null, in which case that GUI root gets no tab.
-            if (l_w != null)
+            if (l_tab != null)
             {
-                notebook.Add(l_w);
+                notebook.Add(l_tab);
                 var l_label2 = new Label(i_dataTreeArray.Name);
-                notebook.SetTabLabel(l_w, l_label2);
+                notebook.SetTabLabel(l_tab, l_label2);
             }
         }
 
         boardTab.Initialize(Link, LibSettings, l_daqFilename);
 
         //App Board tab
-        var l_package = new AppBoardTab.CheckDaq()
+        var l_checkDaq = new AppBoardTab.CheckDaq()
         {
             m_resetCounters = m_appSettings.AppSettings.Readout.ResetCounters,
             m_resetFifo = m_appSettings.AppSettings.Readout.ResetFifo,
             m_resetSigStartReadout = m_appSettings.AppSettings.Readout.ResetSigStartReadout,
         };
-        m_appBoardTab = new AppBoardTab(boardTab.VboxApplication, l_package);
+        m_appBoardTab = new AppBoardTab(boardTab.VboxApplication, l_checkDaq);
         m_appScripting = new AppScripting(m_appBoardTab);
 
         // DAQ options are applied from m_appBoardTab just before each acquisition starts, so it
