@@ -285,8 +285,7 @@ public class MainWindow : Gtk.Window, IGuiApplication
                     if (x_dataTreeArray == null) Link.BoardConfigure(ConfigureMode.AsyncAll);
                     else
                     {
-                        DataTreeArray[] l_array = {x_dataTreeArray};
-                        Link.BoardConfigure(ConfigureMode.AsyncAll, l_array,true,true);
+                        Link.BoardConfigure(ConfigureMode.AsyncAll, new[] {x_dataTreeArray},true,true);
                     }
                 },
                 x_usr => Link.UpdateUserParameters(x_usr),
@@ -295,8 +294,7 @@ public class MainWindow : Gtk.Window, IGuiApplication
             if (l_tab != null)
             {
                 notebook.Add(l_tab);
-                var l_label2 = new Label(i_dataTreeArray.Name);
-                notebook.SetTabLabel(l_tab, l_label2);
+                notebook.SetTabLabel(l_tab, new Label(i_dataTreeArray.Name));
             }
         }
 
