@@ -57,8 +57,8 @@ namespace PritaRel.App
                 } while (exception != null);
 
                 // The file is named after the current local time, in a fixed form without path
-                // separators or colons, with spaces turned into underscores.
-                File.WriteAllText("Crash_" + DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss").Replace(' ', '_') + ".log", exceptionLog.ToString());
+                // separators, colons or spaces.
+                File.WriteAllText("Crash_" + DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss") + ".log", exceptionLog.ToString());
             }
         }
     }
